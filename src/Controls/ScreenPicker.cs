@@ -1,0 +1,78 @@
+using System;
+using System.Collections;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace EvteTo.Horizon.Client.Remote.Controls
+{
+    /// <summary>
+    /// Lookless monitor-selection control. Its template binds these properties; this class only
+    /// stores them.
+    /// </summary>
+    public class ScreenPicker : Control
+    {
+        public static readonly DependencyProperty ScreensSourceProperty = DependencyProperty.Register("ScreensSource", typeof(IEnumerable), typeof(ScreenPicker), new FrameworkPropertyMetadata(null));
+        /// <summary>
+        /// Selected items are exposed as a plain IList for the template to read or fill.
+        /// </summary>
+        public static readonly DependencyProperty SelectedScreensProperty = DependencyProperty.Register("SelectedScreens", typeof(IList), typeof(ScreenPicker), new FrameworkPropertyMetadata(null));
+        /// <summary>
+        /// Defaults to choosing one screen only.
+        /// </summary>
+        public static readonly DependencyProperty SelectionModeProperty = DependencyProperty.Register("SelectionMode", typeof(SelectionMode), typeof(ScreenPicker), new FrameworkPropertyMetadata(SelectionMode.Single));
+        /// <summary>
+        /// SelectionCommand and ScreensSource also have static accessors, so they can be set as
+        /// attached values on other elements in the template.
+        /// </summary>
+        public static readonly DependencyProperty SelectionCommandProperty = DependencyProperty.Register("SelectionCommand", typeof(ICommand), typeof(ScreenPicker), new FrameworkPropertyMetadata(null));
+
+        static ScreenPicker()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ScreenPicker), new FrameworkPropertyMetadata(typeof(ScreenPicker)));
+        }
+
+        public static IEnumerable GetScreensSource(DependencyObject d)
+        {
+            return (IEnumerable)d.GetValue(ScreensSourceProperty);
+        }
+
+        public static void SetScreensSource(DependencyObject d, IEnumerable value)
+        {
+            d.SetValue(ScreensSourceProperty, value);
+        }
+
+        public static ICommand GetSelectionCommand(DependencyObject d)
+        {
+            return (ICommand)d.GetValue(SelectionCommandProperty);
+        }
+
+        public static void SetSelectionCommand(DependencyObject d, ICommand value)
+        {
+            d.SetValue(SelectionCommandProperty, value);
+        }
+
+        /// <summary>
+        /// Wraps the static accessors on this instance.
+        /// </summary>
+        public ICommand SelectionCommand {
+            get { return GetSelectionCommand(this); }
+            set { SetSelectionCommand(this, value); }
+        }
+
+        public IEnumerable ScreensSource {
+            get => (IEnumerable)GetValue(ScreensSourceProperty);
+            set => SetValue(ScreensSourceProperty, value);
+        }
+
+        public IList SelectedScreens {
+            get => (IList)GetValue(SelectedScreensProperty);
+            set => SetValue(SelectedScreensProperty, value);
+        }
+
+        public SelectionMode SelectionMode {
+            get => (SelectionMode)GetValue(SelectionModeProperty);
+            set => SetValue(SelectionModeProperty, value);
+        }
+    }
+}
