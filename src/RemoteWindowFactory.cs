@@ -2,7 +2,6 @@ using Microsoft.Extensions.Localization;
 using Prism.Events;
 using EvteTo.Horizon.Client.Contracts;
 using EvteTo.Horizon.Client.Controls.Extensions;
-using EvteTo.Horizon.Client.Models.Contracts;
 using EvteTo.Horizon.Client.Remote.ViewModels;
 using EvteTo.Horizon.Client.Remote.Views;
 using EvteTo.Horizon.Client.SDK;

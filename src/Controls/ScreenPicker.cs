@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -73,6 +74,96 @@ namespace EvteTo.Horizon.Client.Remote.Controls
         public SelectionMode SelectionMode {
             get => (SelectionMode)GetValue(SelectionModeProperty);
             set => SetValue(SelectionModeProperty, value);
+        }
+
+        private ListBox screenList;
+        // Set while one side is copied to the other, so the copy does not echo back.
+        private bool syncing;
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (screenList != null)
+            {
+                screenList.SelectionChanged -= OnScreenListSelectionChanged;
+            }
+            screenList = GetTemplateChild("PART_ScreenList") as ListBox;
+            if (screenList != null)
+            {
+                screenList.SelectionChanged += OnScreenListSelectionChanged;
+            }
+            SelectListFromScreens();
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == SelectedScreensProperty)
+            {
+                // Follows changes the view model makes to the list, e.g. Reset clearing it.
+                if (e.OldValue is INotifyCollectionChanged oldList)
+                {
+                    oldList.CollectionChanged -= OnSelectedScreensChanged;
+                }
+                if (e.NewValue is INotifyCollectionChanged newList)
+                {
+                    newList.CollectionChanged += OnSelectedScreensChanged;
+                }
+                SelectListFromScreens();
+            }
+        }
+
+        private void OnSelectedScreensChanged(object sender, NotifyCollectionChangedEventArgs e) => SelectListFromScreens();
+
+        private void SelectListFromScreens()
+        {
+            if (screenList == null || syncing)
+            {
+                return;
+            }
+            syncing = true;
+            screenList.UnselectAll();
+            foreach (var screen in SelectedScreens ?? Array.Empty<object>())
+            {
+                if (!screenList.Items.Contains(screen))
+                {
+                    continue;
+                }
+                if (screenList.SelectionMode == SelectionMode.Single)
+                {
+                    screenList.SelectedItem = screen;
+                }
+                else
+                {
+                    screenList.SelectedItems.Add(screen);
+                }
+            }
+            syncing = false;
+        }
+
+        private void OnScreenListSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (syncing || SelectedScreens == null)
+            {
+                return;
+            }
+            syncing = true;
+            foreach (var screen in e.RemovedItems)
+            {
+                SelectedScreens.Remove(screen);
+            }
+            foreach (var screen in e.AddedItems)
+            {
+                if (!SelectedScreens.Contains(screen))
+                {
+                    SelectedScreens.Add(screen);
+                }
+            }
+            syncing = false;
+            if (SelectionCommand?.CanExecute(null) == true)
+            {
+                SelectionCommand.Execute(null);
+            }
         }
     }
 }

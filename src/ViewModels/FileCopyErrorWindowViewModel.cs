@@ -34,8 +34,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         {
             get
             {
-                // Any type other than CopyAndPaste shows the drag-and-drop text.
-                return type == FileCopyType.CopyAndPaste ? localizer.GetString("FileCopyError.Text") : localizer.GetString("DragAndDropError.Text");
+                // Any type other than Clipboard shows the drag-and-drop text.
+                return type == FileCopyType.Clipboard ? localizer.GetString("FileCopyError.Text") : localizer.GetString("DragAndDropError.Text");
             }
         }
 

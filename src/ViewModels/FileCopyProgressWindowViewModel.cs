@@ -60,8 +60,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             logger.For().Debug("File copy is cancelled.");
             completed = true;
-            // Any type other than CopyAndPaste cancels a drag-and-drop.
-            if (progressType == FileCopyType.CopyAndPaste)
+            // Any type other than Clipboard cancels a drag-and-drop.
+            if (progressType == FileCopyType.Clipboard)
                 session.CancelFileCopyPaste();
             else
                 session.CancelFileDragDrop();

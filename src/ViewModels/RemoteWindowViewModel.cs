@@ -513,6 +513,14 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         }
         
         /// <summary>
+        /// Records the monitor the window is on, under the same rules as SetLastMonitor.
+        /// </summary>
+        private void SaveLastMonitorIndex()
+        {
+            SetLastMonitor(monitorService.GetMonitor(RemoteWindow.Handle()));
+        }
+
+        /// <summary>
         /// originLayout is recorded even when the window is not ready yet, so a later
         /// EnterFullscreen still knows whether all monitors were requested.
         /// </summary>

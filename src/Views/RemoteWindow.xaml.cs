@@ -3,11 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using EvteTo.Horizon.Client.Contracts.UI.Dispatcher;
 using EvteTo.Horizon.Client.Controls;
 using EvteTo.Horizon.Client.Controls.Extensions;
 using EvteTo.Horizon.Client.Remote.Controls;
-using EvteTo.Horizon.Client.Remote.Services;
 using EvteTo.Horizon.Client.SDK;
 using EvteTo.Horizon.Client.SdkExtensions;
 

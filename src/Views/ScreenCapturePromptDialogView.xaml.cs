@@ -7,7 +7,7 @@ namespace EvteTo.Horizon.Client.Remote.Views
     public partial class ScreenCapturePromptDialogView : ModernWindow
     {
         /// <summary>
-        /// Data context is the view model created in XAML.
+        /// Data context is set by the code that creates this view.
         /// </summary>
         public ScreenCapturePromptDialogView()
         {

@@ -7,7 +7,7 @@ namespace EvteTo.Horizon.Client.Remote.Views
     public partial class WebrtcSharingConsentDialog : ModernWindow
     {
         /// <summary>
-        /// Data context is the consent view model created in XAML.
+        /// Data context is the consent view model, set by the code that creates this view.
         /// </summary>
         public WebrtcSharingConsentDialog()
         {

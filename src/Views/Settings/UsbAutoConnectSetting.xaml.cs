@@ -7,7 +7,7 @@ namespace EvteTo.Horizon.Client.Remote.Views.Settings
     public partial class UsbAutoConnectSetting : ContentDialog
     {
         /// <summary>
-        /// Title and button texts bind to the view model created in XAML.
+        /// DataContext is the UsbDeviceViewModel that shows this dialog; title and check boxes bind to it.
         /// </summary>
         public UsbAutoConnectSetting()
         {

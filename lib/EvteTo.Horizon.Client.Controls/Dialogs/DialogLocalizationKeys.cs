@@ -1,0 +1,7 @@
+namespace EvteTo.Horizon.Client.Controls.Dialogs
+{
+    public static class DialogLocalizationKeys
+    {
+        public const string Title = "Dialog.Title";
+    }
+}

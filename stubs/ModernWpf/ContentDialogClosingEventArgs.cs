@@ -1,0 +1,19 @@
+// Stand-in for ModernWpfUI: ContentDialogClosingEventArgs and TypedEventHandler, written from this module's callers.
+using System;
+
+namespace ModernWpf.Controls
+{
+    public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
+
+    public class ContentDialogClosingEventArgs : EventArgs
+    {
+        public ContentDialogClosingEventArgs(ContentDialogResult result)
+        {
+            Result = result;
+        }
+
+        public ContentDialogResult Result { get; }
+
+        public bool Cancel { get; set; }
+    }
+}
