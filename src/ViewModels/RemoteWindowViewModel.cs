@@ -804,6 +804,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             RaisePropertyChanged(nameof(IsFullscreenVisible));
             RaisePropertyChanged(nameof(IsSelectiveMonitorVisible));
             RaisePropertyChanged(nameof(SelectedScreens));
+            SelectedScreens.Clear();
             SelectedScreens.AddRange(monitors.Select(i => monitorService.At(i)));
 
             // In fullscreen, the window is refitted to the new monitors, and its windowed bounds

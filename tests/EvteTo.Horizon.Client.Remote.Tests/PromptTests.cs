@@ -1,0 +1,54 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+using EvteTo.Horizon.Client.Remote.ViewModels;
+
+namespace EvteTo.Horizon.Client.Remote.Tests
+{
+    public class PromptTests
+    {
+        private readonly Rig rig = new Rig();
+
+        // J8: closing the progress window cancels the copy once; the error text follows the copy type.
+        [Theory]
+        [InlineData(FileCopyType.Clipboard, "CancelFileCopyPaste", "FileCopyError.Text")]
+        [InlineData(FileCopyType.DnD, "CancelFileDragDrop", "DragAndDropError.Text")]
+        public void FileCopyCancelsOnceAndNamesItsError(FileCopyType type, string cancel, string error)
+        {
+            var progress = new FileCopyProgressWindowViewModel(rig.HzSession, NullLogger.Instance, type);
+
+            progress.CloseWindowCommand.Execute();
+            progress.CloseWindowCommand.Execute();
+
+            Assert.Equal(new[] { cancel }, rig.HzSession.Calls);
+            Assert.Equal(error, new FileCopyErrorWindowViewModel(rig.Localizer, type, rig.HzSession).Error);
+        }
+
+        // J9: closing the drive prompt applies the shared folders from the preference.
+        [Fact]
+        public void DrivePromptCloseAppliesTheSharedFolders()
+        {
+            rig.Preference.Object.SharingAccessRemovable = true;
+            rig.Preference.Object.SharingDirectories = new[] { "C:\\home", "D:\\work" };
+            var prompt = new DriveSharingPromptDialogViewModel(rig.Preference.Object, rig.HzSession);
+
+            prompt.CloseWindowCommand.Execute();
+
+            Assert.True(rig.HzSession.LastFolderRedirectionSetting.AccessRemovable);
+            Assert.Equal(new[] { "C:\\home", "D:\\work" }, rig.HzSession.LastFolderRedirectionSetting.Directories);
+        }
+
+        // J10: closing the location prompt applies the stored choice.
+        [Fact]
+        public void LocationPromptCloseAppliesTheStoredChoice()
+        {
+            var prompt = new GeolocationSharingPromptViewModel(rig.Preference.Object, rig.HzSession);
+
+            rig.Preference.Object.GeoSharingAllowed = true;
+            prompt.CloseWindowCommand.Execute();
+            rig.Preference.Object.GeoSharingAllowed = false;
+            prompt.CloseWindowCommand.Execute();
+
+            Assert.Equal(new[] { "SetGeolocationRedirectionEnabled(True)", "SetGeolocationRedirectionEnabled(False)" }, rig.HzSession.Calls);
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using Moq;
+using Xunit;
+using EvteTo.Horizon.Client.Contracts;
+
+namespace EvteTo.Horizon.Client.Remote.Tests
+{
+    public class SessionSettingsTests
+    {
+        private readonly Rig rig = new Rig();
+
+        // J16: un-ticking one device while the session-wide switch is on keeps every other device.
+        [Fact]
+        public void UntickingOneDeviceTurnsTheSwitchOffAndKeepsTheOthers()
+        {
+            rig.Session.UsbDevices.AddRange(new[] { FakeSession.Usb(1, 10), FakeSession.Usb(2, 20), FakeSession.Usb(3, 30) });
+            rig.Session.AutoConnectUsbOnStartup = true;
+            rig.Session.Prefs.AutoConnectUsbOnStartup = true;
+            var settings = rig.Create().Settings;
+            settings.LoadingDevicesCommand.Execute();
+
+            settings.UsbDevices[1].AutoConnectUsbOnStartup = false;
+
+            Assert.False(rig.Session.AutoConnectUsbOnStartup);
+            Assert.False(rig.Session.Prefs.AutoConnectUsbOnStartup);
+            Assert.Equal(new[] { (1, 10), (3, 30) }, rig.Session.Prefs.AutoConnectUsbDevicesOnStartup);
+            Assert.Equal(new[] { (1, 10), (3, 30) }, rig.Session.StartupDevices);
+            Assert.True(settings.UsbDevices[0].AutoConnectUsbOnStartup);
+            Assert.False(settings.UsbDevices[1].AutoConnectUsbOnStartup);
+        }
+
+        [Theory]
+        [InlineData(false, false)]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        [InlineData(true, true)]
+        public void TurningTheSwitchOnClearsTheDeviceListUnlessTheFilterIsDisabled(bool insert, bool filterDisabled)
+        {
+            rig.Policies.Setup(p => p.IsFeatureDisabled(Features.UsbAutoConnectOnStartupFilter)).Returns(filterDisabled);
+            var prefs = rig.Session.Prefs;
+            var list = insert ? prefs.AutoConnectUsbDevicesOnInsert : prefs.AutoConnectUsbDevicesOnStartup;
+            list.Add((1, 10));
+            var settings = rig.Create().Settings;
+
+            if (insert)
+                settings.AutoConnectUsbOnInsert = true;
+            else
+                settings.AutoConnectUsbOnStartup = true;
+
+            Assert.True(insert ? rig.Session.AutoConnectUsbOnInsert && prefs.AutoConnectUsbOnInsert
+                               : rig.Session.AutoConnectUsbOnStartup && prefs.AutoConnectUsbOnStartup);
+            Assert.Equal(filterDisabled ? 1 : 0, list.Count);
+        }
+
+        [Fact]
+        public void PolicyWinsOverTheSwitchAndTheListAndLocksTheSetting()
+        {
+            rig.Policies.Setup(p => p.AutoConnectUsbOnStartup).Returns(false);
+            rig.Policies.Setup(p => p.AutoConnectUsbOnInsert).Returns(true);
+            rig.Session.AutoConnectUsbOnStartup = true;
+            rig.Session.Prefs.AutoConnectUsbDevicesOnStartup.Add((1, 10));
+            rig.Session.UsbDevices.Add(FakeSession.Usb(1, 10));
+            var settings = rig.Create().Settings;
+            settings.LoadingDevicesCommand.Execute();
+            var device = settings.UsbDevices[0];
+
+            Assert.False(device.AutoConnectUsbOnStartup);
+            Assert.True(device.AutoConnectUsbOnInsert);
+            Assert.False(device.AutoConnectUsbOnStartupEnabled || device.AutoConnectUsbOnInsertEnabled);
+            Assert.False(settings.AutoConnectUsbOnStartupEnabled || settings.AutoConnectUsbOnInsertEnabled);
+        }
+
+        [Theory]
+        [InlineData(true, false, "WhenStartup")]
+        [InlineData(false, true, "WhenInserted")]
+        [InlineData(true, true, "WhenStartupAndInserted")]
+        public void AutoConnectDescNamesWhenTheDeviceConnects(bool startup, bool insert, string when)
+        {
+            if (startup) rig.Session.Prefs.AutoConnectUsbDevicesOnStartup.Add((1, 10));
+            if (insert) rig.Session.Prefs.AutoConnectUsbDevicesOnInsert.Add((1, 10));
+            rig.Session.UsbDevices.Add(FakeSession.Usb(1, 10));
+            var settings = rig.Create().Settings;
+            settings.LoadingDevicesCommand.Execute();
+
+            Assert.Equal($"UsbDevice.AutoConnect(UsbDevice.AutoConnect.{when})", settings.UsbDevices[0].AutoConnectDesc);
+            Assert.False(settings.UsbDevices[0].ShouldHideDesc);
+        }
+
+        [Fact]
+        public void StorageDriveStaysPendingUntilTheSessionReports()
+        {
+            var drive = new Mock<IStorageDrive>();
+            drive.Setup(d => d.State).Returns(StorageDriveState.Available);
+            drive.SetupSequence(d => d.Connect()).Returns(true).Returns(false);
+            rig.Session.Drives.Add(drive.Object);
+            var settings = rig.Create().Settings;
+            settings.LoadingDrivesCommand.Execute();
+            var row = settings.StorageDrives[0];
+
+            row.IsConnected = true;
+            Assert.True(row.IsConnected && row.IsEnabled);
+
+            row.IsConnected = false;
+            drive.Verify(d => d.Disconnect());
+            Assert.True(row.IsConnected);
+            Assert.False(row.IsEnabled);
+            drive.Raise(d => d.Disconnected += null, EventArgs.Empty);
+            Assert.False(row.IsConnected);
+            Assert.True(row.IsEnabled);
+
+            row.IsConnected = true;
+            Assert.False(row.IsConnected || row.IsEnabled);
+            drive.Raise(d => d.Connected += null, EventArgs.Empty);
+            Assert.True(row.IsConnected && row.IsEnabled);
+        }
+
+        [Theory]
+        [InlineData(true, null, false, false, true)]
+        [InlineData(null, null, false, false, false)]
+        [InlineData(true, true, false, false, false)]
+        [InlineData(true, false, true, false, false)]
+        [InlineData(true, false, false, true, false)]
+        public void UsbDevicesShowOnlyWhenInstalledNotHiddenAndInAPlainDesktop(bool? installed, bool? hidden, bool application, bool collaboration, bool visible)
+        {
+            rig.Policies.Setup(p => p.UsbRedirInstalled).Returns(installed);
+            rig.Policies.Setup(p => p.HideConnectUsbDeviceInDesktopToolbarMenu).Returns(hidden);
+            rig.Session.IsApplication = application;
+            rig.Session.IsCollaboration = collaboration;
+
+            Assert.Equal(visible, rig.Create().Settings.UsbDevicesVisible);
+        }
+    }
+}
