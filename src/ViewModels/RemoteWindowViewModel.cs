@@ -1549,8 +1549,6 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
         #region Remote Control
 
-        public Size RemoteControlSize { get; set; }
-
         public TimeSpan RemainingTime
         {
             get => remainingTime;

@@ -82,7 +82,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
         public IEnumerable<LocalizedString> GetAllStrings(bool includeParentCultures) => Enumerable.Empty<LocalizedString>();
     }
 
-    // One desktop session with its window's view model, as RemoteWindowFactory builds it.
+    // One desktop session and the services that its window view model is built with.
     public class Rig
     {
         public Mock<IGroupPolicies> Policies { get; } = new Mock<IGroupPolicies>();

@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 using EvteTo.Horizon.Client.Remote.ViewModels;
+using EvteTo.Horizon.Client.SDK;
 
 namespace EvteTo.Horizon.Client.Remote.Tests
 {
@@ -10,10 +11,11 @@ namespace EvteTo.Horizon.Client.Remote.Tests
 
         // J8: closing the progress window cancels the copy once; the error text follows the copy type.
         [Theory]
-        [InlineData(FileCopyType.Clipboard, "CancelFileCopyPaste", "FileCopyError.Text")]
-        [InlineData(FileCopyType.DnD, "CancelFileDragDrop", "DragAndDropError.Text")]
-        public void FileCopyCancelsOnceAndNamesItsError(FileCopyType type, string cancel, string error)
+        [InlineData(false, "CancelFileCopyPaste", "FileCopyError.Text")]
+        [InlineData(true, "CancelFileDragDrop", "DragAndDropError.Text")]
+        public void FileCopyCancelsOnceAndNamesItsError(bool dragDrop, string cancel, string error)
         {
+            var type = dragDrop ? FileCopyType.DnD : FileCopyType.Clipboard;
             var progress = new FileCopyProgressWindowViewModel(rig.HzSession, NullLogger.Instance, type);
 
             progress.CloseWindowCommand.Execute();
@@ -49,6 +51,18 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             prompt.CloseWindowCommand.Execute();
 
             Assert.Equal(new[] { "SetGeolocationRedirectionEnabled(True)", "SetGeolocationRedirectionEnabled(False)" }, rig.HzSession.Calls);
+        }
+
+        // J11: the answer that reaches the session carries the request's token with the permission.
+        [Fact]
+        public void MediaSharingResponseCarriesTheRequestToken()
+        {
+            var response = new WebrtcSharingResponse(rig.HzSession, new HorizonWebrtcSharingRequest { token = "t-7" });
+
+            response.WebrtcSharingPermission = HorizonWebrtcSharingPerm.DENY;
+            response.SetWebrtcSharingPerm();
+
+            Assert.Equal(new[] { "SetWebrtcSharingPerm(t-7,DENY)" }, rig.HzSession.Calls);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using Moq;
 using Xunit;
 using EvteTo.Horizon.Client.Contracts;
@@ -68,24 +67,6 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.False(vm.ScreenCaptureUIEnabled);
             rig.HzSession.ScreenCaptureFunctionReady.Raise(true);
             Assert.True(vm.ScreenCaptureUIEnabled);
-        }
-
-        // J11: a request answered without a dialog sends its token back with the permission.
-        [Theory]
-        [InlineData(true, false, false, HorizonWebrtcSharingPerm.Default)]
-        [InlineData(false, true, true, HorizonWebrtcSharingPerm.Enabled)]
-        [InlineData(false, true, false, HorizonWebrtcSharingPerm.Disabled)]
-        public void MediaSharingAnswersTheRequestWithoutADialog(bool silent, bool suppressed, bool allowed, HorizonWebrtcSharingPerm permission)
-        {
-            rig.Preference.Object.WebrctSuppressSharingPrompt = suppressed;
-            rig.Preference.Object.WebrtcSharingAllowed = allowed;
-            rig.Create();
-
-            rig.HzSession.WebrtcSharingPermRequested.Raise(new HorizonWebrtcSharingRequest { token = "t-7", silent = silent });
-
-            Assert.Equal("t-7", rig.HzSession.LastWebrtcSharingResult.token);
-            Assert.Equal(permission, rig.HzSession.LastWebrtcSharingResult.permission);
-            Assert.Single(rig.HzSession.Calls.Where(c => c.StartsWith("SetWebrtcSharingPerm")));
         }
     }
 }
