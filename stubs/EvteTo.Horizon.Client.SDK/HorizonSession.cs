@@ -22,10 +22,7 @@ namespace EvteTo.Horizon.Client.SDK
         public bool CanRestart { get; set; } = true;
         public bool ScreenCaptureEnabled { get; set; } = true;
 
-        public bool FitToViewer { get; set; }
-        public bool GeolocationRedirectionEnabled { get; set; }
         public HorizonFolderRedirectionSetting LastFolderRedirectionSetting { get; set; }
-        public HorizonWebrtcSharingResult LastWebrtcSharingResult { get; set; }
 
         public HorizonEvent<IHorizonSession> Connected { get; } = new HorizonEvent<IHorizonSession>();
         private bool disconnected;
@@ -84,17 +81,9 @@ namespace EvteTo.Horizon.Client.SDK
 
         public void RemoteDpiScalingChanged(int dpi) => Calls.Add($"RemoteDpiScalingChanged({dpi})");
 
-        public void SetFitToViewer(bool fit)
-        {
-            Calls.Add($"SetFitToViewer({fit})");
-            FitToViewer = fit;
-        }
+        public void SetFitToViewer(bool fit) => Calls.Add($"SetFitToViewer({fit})");
 
-        public void SetGeolocationRedirectionEnabled(bool enabled)
-        {
-            Calls.Add($"SetGeolocationRedirectionEnabled({enabled})");
-            GeolocationRedirectionEnabled = enabled;
-        }
+        public void SetGeolocationRedirectionEnabled(bool enabled) => Calls.Add($"SetGeolocationRedirectionEnabled({enabled})");
 
         public bool ApplyFolderRedirectionSetting(HorizonFolderRedirectionSetting setting)
         {
@@ -103,11 +92,7 @@ namespace EvteTo.Horizon.Client.SDK
             return true;
         }
 
-        public void SetWebrtcSharingPerm(HorizonWebrtcSharingResult result)
-        {
-            Calls.Add($"SetWebrtcSharingPerm({result?.token},{result?.permission})");
-            LastWebrtcSharingResult = result;
-        }
+        public void SetWebrtcSharingPerm(HorizonWebrtcSharingResult result) => Calls.Add($"SetWebrtcSharingPerm({result?.token},{result?.permission})");
 
         public void CancelFileCopyPaste() => Calls.Add("CancelFileCopyPaste");
 

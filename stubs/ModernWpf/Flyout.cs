@@ -1,5 +1,4 @@
 // Stand-in for ModernWpfUI: Flyout, a Popup holding Content below the element that opens it, written from this module's callers.
-using System;
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,14 +34,11 @@ namespace ModernWpf.Controls
             border.SetResourceReference(Border.BackgroundProperty, SystemColors.WindowBrushKey);
             border.SetResourceReference(Border.BorderBrushProperty, SystemColors.ActiveBorderBrushKey);
             popup = new Popup { StaysOpen = false, Placement = PlacementMode.Bottom, Child = border };
-            popup.Opened += (sender, e) => OnPopupChanged(true, Opened);
-            popup.Closed += (sender, e) => OnPopupChanged(false, Closed);
+            // SetCurrentValue keeps a binding on IsOpen in place and pushes the new state to its source.
+            popup.Opened += (sender, e) => SetCurrentValue(IsOpenProperty, true);
+            popup.Closed += (sender, e) => SetCurrentValue(IsOpenProperty, false);
             AddLogicalChild(popup);
         }
-
-        public event EventHandler Opened;
-
-        public event EventHandler Closed;
 
         public object Content
         {
@@ -71,13 +67,6 @@ namespace ModernWpf.Controls
         {
             popup.PlacementTarget ??= Parent as UIElement;
             popup.IsOpen = isOpen;
-        }
-
-        private void OnPopupChanged(bool isOpen, EventHandler handler)
-        {
-            // SetCurrentValue keeps a binding on IsOpen in place and pushes the new state to its source.
-            SetCurrentValue(IsOpenProperty, isOpen);
-            handler?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -57,8 +57,6 @@ namespace Windows.Win32.Foundation
         }
 
         public bool Succeeded => Value >= 0;
-
-        public bool Failed => Value < 0;
     }
 
     public struct RECT

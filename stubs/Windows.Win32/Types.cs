@@ -19,8 +19,6 @@ namespace Windows.Win32.Graphics.Gdi
 
     public enum MONITOR_FROM_FLAGS : uint
     {
-        MONITOR_DEFAULTTONULL = 0,
-        MONITOR_DEFAULTTOPRIMARY = 1,
         MONITOR_DEFAULTTONEAREST = 2,
     }
 
@@ -47,16 +45,11 @@ namespace Windows.Win32.UI.WindowsAndMessaging
 
     public enum SHOW_WINDOW_CMD
     {
-        SW_HIDE = 0,
-        SW_SHOWNORMAL = 1,
-        SW_SHOWMINIMIZED = 2,
-        SW_SHOWMAXIMIZED = 3,
         SW_RESTORE = 9,
     }
 
     public enum WINDOW_LONG_PTR_INDEX
     {
-        GWL_EXSTYLE = -20,
         GWL_STYLE = -16,
     }
 
