@@ -126,25 +126,15 @@ namespace RemoteWindowDemo
             set => preference.AutoConnectUsbOnInsert = value;
         }
 
-        public void SetAutoConnectUsbDevicesOnStartup(IList<(int Vid, int Pid)> devices) =>
-            Replace(preference.AutoConnectUsbDevicesOnStartup, devices);
+        // The demo has no USB devices or drives to redirect, so the session has no lists to keep;
+        // the stored choices live in the preference.
+        public void SetAutoConnectUsbDevicesOnStartup(IList<(int Vid, int Pid)> devices) { }
 
-        public void SetAutoConnectUsbDevicesOnInsert(IList<(int Vid, int Pid)> devices) =>
-            Replace(preference.AutoConnectUsbDevicesOnInsert, devices);
+        public void SetAutoConnectUsbDevicesOnInsert(IList<(int Vid, int Pid)> devices) { }
 
-        // The demo has no USB devices or drives to redirect.
         public IEnumerable<IUsbDevice> EnumerateUsbDevices() => Enumerable.Empty<IUsbDevice>();
         public IEnumerable<IStorageDrive> EnumerateStorageDrives() => Enumerable.Empty<IStorageDrive>();
         public UsbSessionState UsbSessionState => UsbSessionState.Unavailable;
         public StorageDriveSessionState StorageDriveSessionState => StorageDriveSessionState.Unavailable;
-
-        private static void Replace(IList<(int Vid, int Pid)> list, IList<(int Vid, int Pid)> devices)
-        {
-            list.Clear();
-            foreach (var device in devices ?? new List<(int Vid, int Pid)>())
-            {
-                list.Add(device);
-            }
-        }
     }
 }

@@ -189,8 +189,9 @@ namespace EvteTo.Horizon.Client.Controls
                 return this.GetWindowRect();
             }
 
-            var location = DpiAwareness.LogicalToDeviceUnits((Vector)RestoreBounds.Location, System.Windows.Media.VisualTreeHelper.GetDpi(this));
-            var size = DpiAwareness.LogicalToDeviceUnits(RestoreBounds.Size, System.Windows.Media.VisualTreeHelper.GetDpi(this));
+            var dpi = System.Windows.Media.VisualTreeHelper.GetDpi(this);
+            var location = DpiAwareness.LogicalToDeviceUnits((Vector)RestoreBounds.Location, dpi);
+            var size = DpiAwareness.LogicalToDeviceUnits(RestoreBounds.Size, dpi);
             return new Rect((Point)location, size);
         }
 

@@ -68,8 +68,6 @@ namespace ModernWpf.Controls
             set => SetValue(DefaultButtonProperty, value);
         }
 
-        public Task<ContentDialogResult> ShowAsync() => ShowAsync(null);
-
         public Task<ContentDialogResult> ShowAsync(Window owner)
         {
             if (completion != null)

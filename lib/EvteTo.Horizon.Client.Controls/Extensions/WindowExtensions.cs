@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using System.Windows.Media;
 using Windows.Win32;
 using Windows.Win32.Foundation;
 using Windows.Win32.Graphics.Dwm;
@@ -215,10 +214,9 @@ namespace EvteTo.Horizon.Client.Controls.Extensions
         /// </summary>
         public static void TopCenter(this Window window, Rect monitorDeviceBounds)
         {
-            var dpi = VisualTreeHelper.GetDpi(window);
-            var centerX = (monitorDeviceBounds.X + monitorDeviceBounds.Width / 2) / dpi.DpiScaleX;
-            window.Left = centerX - window.ActualWidth / 2;
-            window.Top = monitorDeviceBounds.Y / dpi.DpiScaleY;
+            var topCenter = window.DeviceToLogicalUnits(new Point(monitorDeviceBounds.X + monitorDeviceBounds.Width / 2, monitorDeviceBounds.Y));
+            window.Left = topCenter.X - window.ActualWidth / 2;
+            window.Top = topCenter.Y;
         }
 
         /// <summary>
