@@ -103,7 +103,6 @@ namespace RemoteWindowDemo
         public string Name { get; }
         public bool IsApplication => false;
         public bool IsCollaboration => false;
-        public bool IsDesktop => true;
         public bool InPrelaunchMode => false;
         public DesktopLayout DesktopLayout => DesktopLayout.Custom;
         public int LogoffAfterDisconnectMins => 0;

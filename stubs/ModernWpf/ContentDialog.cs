@@ -92,13 +92,13 @@ namespace ModernWpf.Controls
                 // Release the dialog so it can be shown again; closing the window means no button was chosen.
                 ((Window)sender).Content = null;
                 host = null;
-                Complete(ContentDialogResult.None, true);
+                Complete(ContentDialogResult.None);
             };
             host.Show();
             return completion.Task;
         }
 
-        public void Hide() => Complete(ContentDialogResult.None, true);
+        public void Hide() => Complete(ContentDialogResult.None);
 
         public override void OnApplyTemplate()
         {
@@ -139,27 +139,26 @@ namespace ModernWpf.Controls
             }
         }
 
-        private void OnPrimaryButtonClick(object sender, RoutedEventArgs e) => Complete(ContentDialogResult.Primary, false);
+        private void OnPrimaryButtonClick(object sender, RoutedEventArgs e) => Complete(ContentDialogResult.Primary);
 
-        private void OnSecondaryButtonClick(object sender, RoutedEventArgs e) => Complete(ContentDialogResult.Secondary, false);
+        private void OnSecondaryButtonClick(object sender, RoutedEventArgs e) => Complete(ContentDialogResult.Secondary);
 
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {
             CloseButtonClick?.Invoke(this, e);
-            Complete(ContentDialogResult.None, false);
+            Complete(ContentDialogResult.None);
         }
 
-        // Raises Closing, then closes the host window and completes ShowAsync; a handler's Cancel is honoured unless forced.
-        private void Complete(ContentDialogResult result, bool force)
+        // Raises Closing, then closes the host window and completes ShowAsync; a handler that hid the dialog already completed it.
+        private void Complete(ContentDialogResult result)
         {
             if (completion == null)
             {
                 return;
             }
 
-            var args = new ContentDialogClosingEventArgs(result);
-            Closing?.Invoke(this, args);
-            if (args.Cancel && !force || completion == null)
+            Closing?.Invoke(this, new ContentDialogClosingEventArgs());
+            if (completion == null)
             {
                 return;
             }

@@ -7,13 +7,5 @@ namespace ModernWpf.Controls
 
     public class ContentDialogClosingEventArgs : EventArgs
     {
-        public ContentDialogClosingEventArgs(ContentDialogResult result)
-        {
-            Result = result;
-        }
-
-        public ContentDialogResult Result { get; }
-
-        public bool Cancel { get; set; }
     }
 }

@@ -1,9 +1,7 @@
 // Stand-in for Microsoft.Windows.CsWin32 generated code: Windows.Win32.Foundation types (HWND, BOOL, HRESULT, RECT, POINT), written from this module's callers.
-using System;
-
 namespace Windows.Win32.Foundation
 {
-    public readonly struct HWND : IEquatable<HWND>
+    public readonly struct HWND
     {
         public readonly nint Value;
 
@@ -19,18 +17,6 @@ namespace Windows.Win32.Foundation
         public static explicit operator HWND(nint value) => new HWND(value);
 
         public static implicit operator nint(HWND value) => value.Value;
-
-        public static bool operator ==(HWND left, HWND right) => left.Value == right.Value;
-
-        public static bool operator !=(HWND left, HWND right) => left.Value != right.Value;
-
-        public bool Equals(HWND other) => Value == other.Value;
-
-        public override bool Equals(object obj) => obj is HWND other && Equals(other);
-
-        public override int GetHashCode() => Value.GetHashCode();
-
-        public override string ToString() => $"0x{Value:x}";
     }
 
     public readonly struct BOOL
@@ -43,8 +29,6 @@ namespace Windows.Win32.Foundation
         }
 
         public static implicit operator bool(BOOL value) => value.Value != 0;
-
-        public static implicit operator BOOL(bool value) => new BOOL(value ? 1 : 0);
     }
 
     public readonly struct HRESULT

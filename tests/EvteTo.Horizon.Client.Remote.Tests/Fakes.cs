@@ -45,7 +45,6 @@ namespace EvteTo.Horizon.Client.Remote.Tests
         public string Name { get; set; } = "Desktop";
         public bool IsApplication { get; set; }
         public bool IsCollaboration { get; set; }
-        public bool IsDesktop => !IsApplication;
         public bool InPrelaunchMode => false;
         public DesktopLayout DesktopLayout => DesktopLayout.Maximized;
         public int LogoffAfterDisconnectMins => 0;

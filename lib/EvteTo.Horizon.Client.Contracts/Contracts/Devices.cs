@@ -5,7 +5,6 @@ namespace EvteTo.Horizon.Client.Contracts
     public interface IUsbDevice
     {
         string Name { get; }
-        string Description { get; }
         int Vid { get; }
         int Pid { get; }
         UsbDeviceState State { get; }

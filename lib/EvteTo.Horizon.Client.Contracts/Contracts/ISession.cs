@@ -12,7 +12,6 @@ namespace EvteTo.Horizon.Client.Contracts
         string Name { get; }
         bool IsApplication { get; }
         bool IsCollaboration { get; }
-        bool IsDesktop { get; }
         bool InPrelaunchMode { get; }
         DesktopLayout DesktopLayout { get; }
         int LogoffAfterDisconnectMins { get; }

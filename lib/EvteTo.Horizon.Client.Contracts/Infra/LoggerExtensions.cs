@@ -33,8 +33,7 @@ namespace EvteTo.Horizon.Client.Infra
 
         private void Log(LogLevel level, string message, object[] args)
         {
-            // Braces in the member name would be read as template holes.
-            logger?.Log(level, $"[{member?.Replace("{", "{{").Replace("}", "}}")}] {message}", args);
+            logger?.Log(level, $"[{member}] {message}", args);
         }
     }
 }

@@ -9,15 +9,10 @@ namespace Prism.Commands
         private readonly Action<T> execute;
         private readonly Func<T, bool> canExecute;
 
-        public DelegateCommand(Action<T> execute)
-            : this(execute, _ => true)
-        {
-        }
-
         public DelegateCommand(Action<T> execute, Func<T, bool> canExecute)
         {
-            this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            this.canExecute = canExecute ?? throw new ArgumentNullException(nameof(canExecute));
+            this.execute = execute;
+            this.canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged;

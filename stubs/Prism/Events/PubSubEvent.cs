@@ -7,7 +7,6 @@ namespace Prism.Events
     {
         public SubscriptionToken Subscribe(Action action, ThreadOption threadOption = ThreadOption.PublisherThread)
         {
-            ArgumentNullException.ThrowIfNull(action);
             return InternalSubscribe(_ => action(), threadOption);
         }
 

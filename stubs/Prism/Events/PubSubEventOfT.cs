@@ -7,7 +7,6 @@ namespace Prism.Events
     {
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread)
         {
-            ArgumentNullException.ThrowIfNull(action);
             return InternalSubscribe(payload => action((TPayload)payload), threadOption);
         }
 
