@@ -2,6 +2,7 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
+using ModernWpf;
 using Prism.Events;
 using EvteTo.Horizon.Client.Remote;
 using EvteTo.Horizon.Client.SDK;
@@ -14,6 +15,7 @@ namespace RemoteWindowDemo
         public static void Main()
         {
             var app = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            app.Resources.MergedDictionaries.Add(new ThemeResources());
             app.Startup += (sender, e) => OpenSession(app);
             app.Run();
         }

@@ -8,8 +8,9 @@ using System.Windows.Input;
 namespace EvteTo.Horizon.Client.Remote.Controls
 {
     /// <summary>
-    /// Lookless monitor-selection control. Its template binds these properties; this class only
-    /// stores them.
+    /// Lookless monitor-selection control. Its template lists ScreensSource in PART_ScreenList; this
+    /// class keeps that list's selection and SelectedScreens in step and runs SelectionCommand on
+    /// each change from either side.
     /// </summary>
     public class ScreenPicker : Control
     {
@@ -113,7 +114,16 @@ namespace EvteTo.Horizon.Client.Remote.Controls
             }
         }
 
-        private void OnSelectedScreensChanged(object sender, NotifyCollectionChangedEventArgs e) => SelectListFromScreens();
+        private void OnSelectedScreensChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (syncing)
+            {
+                return;
+            }
+            SelectListFromScreens();
+            // A change from the view model's side, e.g. Reset, is validated like a pick, so a stale error clears.
+            ExecuteSelectionCommand();
+        }
 
         private void SelectListFromScreens()
         {
@@ -160,6 +170,11 @@ namespace EvteTo.Horizon.Client.Remote.Controls
                 }
             }
             syncing = false;
+            ExecuteSelectionCommand();
+        }
+
+        private void ExecuteSelectionCommand()
+        {
             if (SelectionCommand?.CanExecute(null) == true)
             {
                 SelectionCommand.Execute(null);

@@ -1,6 +1,7 @@
 // Stand-in for the remote-display SDK: the host element that the remote renderer draws into.
 using System;
 using System.Runtime.InteropServices;
+using System.Windows;
 using System.Windows.Interop;
 
 namespace EvteTo.Horizon.Client.SDK
@@ -9,6 +10,9 @@ namespace EvteTo.Horizon.Client.SDK
     {
         private const int WS_CHILD = 0x40000000;
         private const int WS_VISIBLE = 0x10000000;
+        private const int SWP_NOMOVE = 0x0002;
+        private const int SWP_NOZORDER = 0x0004;
+        private const int SWP_NOACTIVATE = 0x0010;
 
         private readonly IHorizonSession session;
         private IntPtr parentHandle;
@@ -20,8 +24,14 @@ namespace EvteTo.Horizon.Client.SDK
             this.session = session;
         }
 
-        // In the real SDK this switches the renderer offscreen so WPF content can draw over it.
-        public bool IsOffscreenMode { get; set; }
+        // In the real SDK this switches the renderer offscreen so WPF content can draw over it. The stand-in
+        // has nothing to render offscreen, so it is hidden: HwndHost then hides the child window and keeps
+        // it hidden through layout passes, while the host keeps its place in the layout.
+        public bool IsOffscreenMode
+        {
+            get => Visibility != Visibility.Visible;
+            set => Visibility = value ? Visibility.Hidden : Visibility.Visible;
+        }
 
         public bool Create(IntPtr parentHandle)
         {
@@ -31,10 +41,13 @@ namespace EvteTo.Horizon.Client.SDK
 
         public void ResizeRemoteControl(int width, int height)
         {
+            // The size is in device pixels, so it goes to the child window; the WPF layout stays with the window.
             remoteWidth = width;
             remoteHeight = height;
-            Width = width;
-            Height = height;
+            if (Handle != IntPtr.Zero)
+            {
+                SetWindowPos(Handle, IntPtr.Zero, 0, 0, width, height, SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE);
+            }
         }
 
         protected override HandleRef BuildWindowCore(HandleRef hwndParent)
@@ -66,5 +79,9 @@ namespace EvteTo.Horizon.Client.SDK
         [DllImport("user32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool DestroyWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool SetWindowPos(IntPtr hWnd, IntPtr insertAfter, int x, int y, int width, int height, int flags);
     }
 }

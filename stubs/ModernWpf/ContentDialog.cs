@@ -75,7 +75,6 @@ namespace ModernWpf.Controls
                 throw new InvalidOperationException("The dialog is already showing.");
             }
 
-            owner ??= Application.Current?.MainWindow is { IsVisible: true } mainWindow ? mainWindow : null;
             completion = new TaskCompletionSource<ContentDialogResult>();
             host = new Window
             {
