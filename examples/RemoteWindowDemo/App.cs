@@ -5,6 +5,7 @@ using System.Windows.Threading;
 using ModernWpf;
 using Prism.Events;
 using EvteTo.Horizon.Client.Remote;
+using EvteTo.Horizon.Client.Remote.ViewModels;
 using EvteTo.Horizon.Client.SDK;
 
 namespace RemoteWindowDemo
@@ -23,6 +24,7 @@ namespace RemoteWindowDemo
         private static void OpenSession(Application app)
         {
             var server = new DemoServer();
+            var settingsViewService = new DemoServerSettingsViewService();
             // Created on the UI thread, so UIThread subscribers of the aggregator run on it.
             var factory = new RemoteWindowFactory(
                 new DemoApplication(),
@@ -37,7 +39,7 @@ namespace RemoteWindowDemo
                 new DemoMonitorService(),
                 new DemoNotificationService(),
                 new DemoStringLocalizer(),
-                new DemoServerSettingsViewService(),
+                settingsViewService,
                 new DemoKeyboardService(),
                 new DemoLauncherService(),
                 new DemoInfoBarService());
@@ -51,7 +53,8 @@ namespace RemoteWindowDemo
             };
             var session = new DemoSession(hzSession.Id, hzSession.Name, server);
 
-            if (factory.CreateRemoteWindow(session, hzSession) == null)
+            settingsViewService.RemoteWindow = factory.CreateRemoteWindow(session, hzSession) as RemoteWindowViewModel;
+            if (settingsViewService.RemoteWindow == null)
             {
                 MessageBox.Show("The remote host could not attach to the window.", "Remote window demo");
                 app.Shutdown();

@@ -11,6 +11,8 @@ using Microsoft.Extensions.Localization;
 using Microsoft.Win32;
 using ModernWpf.Controls;
 using EvteTo.Horizon.Client.Contracts;
+using EvteTo.Horizon.Client.Remote.ViewModels;
+using EvteTo.Horizon.Client.Remote.Views.Settings;
 using EvteTo.Horizon.Client.UI.Contracts;
 
 namespace RemoteWindowDemo
@@ -120,11 +122,16 @@ namespace RemoteWindowDemo
         private readonly Window window;
 
         public DemoDialogWindow(string title, string text)
+            : this(title, new TextBlock { Text = text, Margin = new Thickness(24), TextWrapping = TextWrapping.Wrap })
+        {
+        }
+
+        public DemoDialogWindow(string title, UIElement content)
         {
             window = new Window
             {
                 Title = title,
-                Content = new TextBlock { Text = text, Margin = new Thickness(24), TextWrapping = TextWrapping.Wrap },
+                Content = content,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen
             };
@@ -140,11 +147,16 @@ namespace RemoteWindowDemo
         public void Close() => window.Close();
     }
 
-    // The client's settings window is not part of this module; the demo shows a placeholder.
+    // The client's settings window is not part of this module: the demo shows the module's session
+    // page for the remote window it is handed, and a placeholder for anything else.
     public class DemoServerSettingsViewService : IServerSettingsViewService
     {
+        public RemoteWindowViewModel RemoteWindow { get; set; }
+
         public IDialogWindowEx ShowDialog(IServer server, SettingType type, string sessionName) =>
-            new DemoDialogWindow("Settings", $"{type} settings of {sessionName}.");
+            type == SettingType.Session && RemoteWindow != null
+                ? new DemoDialogWindow($"Settings of {sessionName}", new SessionSettingView { DataContext = RemoteWindow.Settings })
+                : new DemoDialogWindow("Settings", $"{type} settings of {sessionName}.");
     }
 
     public class DemoAboutViewService : IAboutViewService

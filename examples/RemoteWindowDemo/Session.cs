@@ -1,6 +1,7 @@
 // Demo host: the running application, its policies and preferences, and one desktop session.
+using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Windows.Threading;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using EvteTo.Horizon.Client.Contracts;
@@ -17,7 +18,7 @@ namespace RemoteWindowDemo
         public bool NonInteractive => false;
     }
 
-    // No administrator policy is set.
+    // No administrator policy is set; USB redirection is installed.
     public class DemoGroupPolicies : IGroupPolicies
     {
         public bool? EnableShade => null;
@@ -34,7 +35,7 @@ namespace RemoteWindowDemo
         public bool? HideHelpInDesktopToolbarMenu => null;
         public bool? HideSettingsInDesktopToolbarMenu => null;
         public bool? HideConnectUsbDeviceInDesktopToolbarMenu => null;
-        public bool? UsbRedirInstalled => null;
+        public bool? UsbRedirInstalled => true;
         public bool? AutoConnectUsbOnStartup => null;
         public bool? AutoConnectUsbOnInsert => null;
         public bool TabletMode => false;
@@ -125,15 +126,88 @@ namespace RemoteWindowDemo
             set => preference.AutoConnectUsbOnInsert = value;
         }
 
-        // The demo has no USB devices or drives to redirect, so the session has no lists to keep;
+        // Nothing in the demo connects devices by itself, so the session keeps no lists of its own;
         // the stored choices live in the preference.
         public void SetAutoConnectUsbDevicesOnStartup(IList<(int Vid, int Pid)> devices) { }
 
         public void SetAutoConnectUsbDevicesOnInsert(IList<(int Vid, int Pid)> devices) { }
 
-        public IEnumerable<IUsbDevice> EnumerateUsbDevices() => Enumerable.Empty<IUsbDevice>();
-        public IEnumerable<IStorageDrive> EnumerateStorageDrives() => Enumerable.Empty<IStorageDrive>();
-        public UsbSessionState UsbSessionState => UsbSessionState.Unavailable;
-        public StorageDriveSessionState StorageDriveSessionState => StorageDriveSessionState.Unavailable;
+        public IEnumerable<IUsbDevice> EnumerateUsbDevices() => usbDevices;
+        public IEnumerable<IStorageDrive> EnumerateStorageDrives() => drives;
+        public UsbSessionState UsbSessionState => UsbSessionState.Ready;
+        public StorageDriveSessionState StorageDriveSessionState => StorageDriveSessionState.Ready;
+
+        private readonly IUsbDevice[] usbDevices =
+        {
+            new DemoUsbDevice("Demo keyboard", 0x1234, 0x0001),
+            new DemoUsbDevice("Demo flash drive", 0x1234, 0x0002)
+        };
+
+        private readonly IStorageDrive[] drives = { new DemoStorageDrive("C:", "Local disk") };
+    }
+
+    // An in-memory device: a connect or disconnect is reported a moment later, as a session
+    // reports it once the remote side has answered.
+    public abstract class DemoDevice<TState>
+    {
+        protected DemoDevice(string name, TState state)
+        {
+            Name = name;
+            State = state;
+        }
+
+        public string Name { get; }
+        public TState State { get; private set; }
+        public event EventHandler Connected;
+        public event EventHandler Disconnected;
+
+        protected void Change(TState pending, TState done, bool connected)
+        {
+            State = pending;
+            var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Stop();
+                State = done;
+                (connected ? Connected : Disconnected)?.Invoke(this, EventArgs.Empty);
+            };
+            timer.Start();
+        }
+    }
+
+    public class DemoUsbDevice : DemoDevice<UsbDeviceState>, IUsbDevice
+    {
+        public DemoUsbDevice(string name, int vid, int pid) : base(name, UsbDeviceState.Available)
+        {
+            Vid = vid;
+            Pid = pid;
+        }
+
+        public int Vid { get; }
+        public int Pid { get; }
+        public bool Connect()
+        {
+            Change(UsbDeviceState.Connecting, UsbDeviceState.Connected, true);
+            return true;
+        }
+
+        public void Disconnect() => Change(UsbDeviceState.Disconnecting, UsbDeviceState.Available, false);
+    }
+
+    public class DemoStorageDrive : DemoDevice<StorageDriveState>, IStorageDrive
+    {
+        public DemoStorageDrive(string name, string description) : base(name, StorageDriveState.Available)
+        {
+            Description = description;
+        }
+
+        public string Description { get; }
+        public bool Connect()
+        {
+            Change(StorageDriveState.Connecting, StorageDriveState.Connected, true);
+            return true;
+        }
+
+        public void Disconnect() => Change(StorageDriveState.Disconnecting, StorageDriveState.Available, false);
     }
 }

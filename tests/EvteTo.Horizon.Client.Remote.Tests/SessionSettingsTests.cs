@@ -114,6 +114,22 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.True(row.IsConnected && row.IsEnabled);
         }
 
+        // The page binds the drive state text before it loads the drives.
+        [Fact]
+        public void DriveStateTextFollowsTheLoadedDrives()
+        {
+            rig.Session.Drives.Add(Mock.Of<IStorageDrive>());
+            var settings = rig.Create().Settings;
+            Assert.Equal("StorageDriveSessionState.NotAvailable", settings.StorageDriveSessionStateText);
+            var raised = false;
+            settings.PropertyChanged += (s, e) => raised |= e.PropertyName == nameof(settings.StorageDriveSessionStateText);
+
+            settings.LoadingDrivesCommand.Execute();
+
+            Assert.True(raised);
+            Assert.NotEqual("StorageDriveSessionState.NotAvailable", settings.StorageDriveSessionStateText);
+        }
+
         [Theory]
         [InlineData(true, null, false, false, true)]
         [InlineData(null, null, false, false, false)]

@@ -246,6 +246,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels.Settings
             {
                 this.storageDrives.Add(new StorageDriveViewModel(drive, localizer, logger));
             }
+            // The state text shows "not available" while the list is empty, so it follows the rebuilt list.
+            this.RaisePropertyChanged(nameof(StorageDriveSessionStateText));
         });
     }
 }
