@@ -148,13 +148,14 @@ namespace RemoteWindowDemo
     }
 
     // The client's settings window is not part of this module: the demo shows the module's session
-    // page for the remote window it is handed, and a placeholder for anything else.
+    // page for the remote window it is handed (set before the window can ask), and a placeholder for
+    // anything else.
     public class DemoServerSettingsViewService : IServerSettingsViewService
     {
         public RemoteWindowViewModel RemoteWindow { get; set; }
 
         public IDialogWindowEx ShowDialog(IServer server, SettingType type, string sessionName) =>
-            type == SettingType.Session && RemoteWindow != null
+            type == SettingType.Session
                 ? new DemoDialogWindow($"Settings of {sessionName}", new SessionSettingView { DataContext = RemoteWindow.Settings })
                 : new DemoDialogWindow("Settings", $"{type} settings of {sessionName}.");
     }
