@@ -44,13 +44,15 @@ namespace EvteTo.Horizon.Client.SDK
         public HorizonEvent<HorizonHotKey> HookedHotKeyPressed { get; } = new HorizonEvent<HorizonHotKey>();
         public HorizonEvent<IHorizonNetworkQualityState> NetworkQualityUpdated { get; } = new HorizonEvent<IHorizonNetworkQualityState>();
 
+        // A Disconnected raised by any way, Disconnect() or the server, counts as the disconnection.
+        public HorizonSession() => Disconnected.Handler += error => disconnected = true;
+
         public void Disconnect()
         {
             Calls.Add("Disconnect");
             // A session reports its disconnection once, as a real one does.
             if (!disconnected)
             {
-                disconnected = true;
                 Disconnected.Raise(null);
             }
         }

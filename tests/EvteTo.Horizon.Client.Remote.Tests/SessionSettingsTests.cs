@@ -2,6 +2,7 @@ using System;
 using Moq;
 using Xunit;
 using EvteTo.Horizon.Client.Contracts;
+using EvteTo.Horizon.Client.Remote.ViewModels.Settings;
 
 namespace EvteTo.Horizon.Client.Remote.Tests
 {
@@ -112,6 +113,32 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.False(row.IsConnected || row.IsEnabled);
             drive.Raise(d => d.Connected += null, EventArgs.Empty);
             Assert.True(row.IsConnected && row.IsEnabled);
+        }
+
+        // J16: a row's state text follows the device's or drive's connection.
+        [Fact]
+        public void RowStateTextFollowsTheConnection()
+        {
+            var (usbState, driveState) = (UsbDeviceState.Available, StorageDriveState.Available);
+            var usb = new Mock<IUsbDevice>();
+            usb.Setup(d => d.State).Returns(() => usbState);
+            var drive = new Mock<IStorageDrive>();
+            drive.Setup(d => d.State).Returns(() => driveState);
+            rig.Session.UsbDevices.Add(usb.Object);
+            rig.Session.Drives.Add(drive.Object);
+            var settings = rig.Create().Settings;
+            settings.LoadingDevicesCommand.Execute();
+            settings.LoadingDrivesCommand.Execute();
+            string usbText = null, driveText = null;
+            settings.UsbDevices[0].PropertyChanged += (s, e) => usbText = e.PropertyName == nameof(UsbDeviceViewModel.UsbStateText) ? settings.UsbDevices[0].UsbStateText : usbText;
+            settings.StorageDrives[0].PropertyChanged += (s, e) => driveText = e.PropertyName == nameof(StorageDriveViewModel.StorageDriveStateText) ? settings.StorageDrives[0].StorageDriveStateText : driveText;
+
+            (usbState, driveState) = (UsbDeviceState.Connected, StorageDriveState.Connected);
+            usb.Raise(d => d.Connected += null, EventArgs.Empty);
+            drive.Raise(d => d.Connected += null, EventArgs.Empty);
+
+            Assert.Equal("UsbDeviceState.Connected", usbText);
+            Assert.Equal("StorageDriveState.Connected", driveText);
         }
 
         // The page binds the drive state text before it loads the drives.

@@ -83,6 +83,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels.Settings
             this.isConnected = connected;
             this.RaisePropertyChanged(nameof(IsConnected));
             this.RaisePropertyChanged(nameof(IsEnabled));
+            this.RaisePropertyChanged(nameof(StorageDriveStateText));
         }
 
         public void Dispose()

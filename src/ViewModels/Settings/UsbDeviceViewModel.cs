@@ -220,6 +220,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels.Settings
             this.isConnected = connected;
             this.RaisePropertyChanged(nameof(IsConnected));
             this.RaisePropertyChanged(nameof(IsEnabled));
+            this.RaisePropertyChanged(nameof(UsbStateText));
         }
 
         public void Dispose()
