@@ -65,7 +65,12 @@ namespace EvteTo.Horizon.Client.SDK
 
         public void SendCAD() => Calls.Add("SendCAD");
 
-        public void SendScreenCapture() => Calls.Add("SendScreenCapture");
+        public void SendScreenCapture()
+        {
+            Calls.Add("SendScreenCapture");
+            // There is no remote screen to capture, so the capture is done at once and capture is ready again.
+            ScreenCaptureFunctionReady.Raise(true);
+        }
 
         public void SetSessionEnabled(bool enabled) => Calls.Add($"SetSessionEnabled({enabled})");
 
