@@ -69,6 +69,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         public DelegateCommand CloseWindowCommand {
             get {
                 return closeWindowCommand ??= new DelegateCommand(() => {
+                    // The closed window no longer needs the session's disconnect.
+                    hzSession.Disconnected.Handler -= onSessionDisconnected;
                     // Runs whenever the window closes, including after a choice; skipped once the
                     // session has disconnected.
                     if (needApplySetting) {
@@ -115,6 +117,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         }
 
         private IHorizonSession hzSession;
+        private readonly System.Action<string> onSessionDisconnected;
         private bool needApplySetting = true;
 
         public DriveSharingPromptDialogViewModel(IPreference preference, IHorizonSession hzSession)
@@ -124,12 +127,13 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             // Flag is cleared before closing so the close command does not apply settings to a
             // lost connection.
-            hzSession.Disconnected.Handler += (s) => {
+            onSessionDisconnected = (s) => {
                 // Do not apply folder rediction setting due to the connection is lost, so close this dialog directly.
                 needApplySetting = false;
                 var window = PromptWindow.GetAssociatedObject<Window>();
                 window?.Close();
             };
+            hzSession.Disconnected.Handler += onSessionDisconnected;
         }
     }
 }

@@ -15,6 +15,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         public IAttachableBehavior FileCopyErrorWindow => fileCopyErrorWindow ??= new AttachableBehavior<System.Windows.Window>();
 
         private DelegateCommand closeCommand;
+        private DelegateCommand closeWindowCommand;
         public DelegateCommand CloseCommand
         {
             get
@@ -27,8 +28,18 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
+        /// <summary>
+        /// Runs when the window closes; the closed window no longer needs the session's disconnect.
+        /// </summary>
+        public DelegateCommand CloseWindowCommand => closeWindowCommand ??= new DelegateCommand(() =>
+        {
+            hzSession.Disconnected.Handler -= onSessionDisconnected;
+        });
+
         private FileCopyType type;
         private IStringLocalizer localizer;
+        private readonly IHorizonSession hzSession;
+        private readonly System.Action<string> onSessionDisconnected;
 
         public string Error
         {
@@ -43,12 +54,14 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         {
             this.localizer = localizer;
             this.type = type;
+            this.hzSession = hzSession;
 
-            // Handler keeps this view model reachable from the session for the session's lifetime.
-            hzSession.Disconnected.Handler += (s) => {
+            // Removed by CloseWindowCommand, so a closed window's view model is not kept by the session.
+            onSessionDisconnected = (s) => {
                 var window = FileCopyErrorWindow.GetAssociatedObject<System.Windows.Window>();
                 window?.Close();
             };
+            hzSession.Disconnected.Handler += onSessionDisconnected;
         }
     }
 }

@@ -15,6 +15,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
     {
         private readonly IHorizonSession session;
         private readonly ILogger logger;
+        private readonly System.Action<string> onSessionDisconnected;
 
         private FileCopyType progressType;
         private int progress;
@@ -84,8 +85,13 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         {
             get
             {
-                // Also runs after normal completion, where the completed flag makes it a no-op.
-                return closeWindowCommand ??= new DelegateCommand(() => CancleFileCopy());
+                // Also runs after normal completion, where the completed flag makes the cancel a
+                // no-op; the closed window no longer needs the session's disconnect.
+                return closeWindowCommand ??= new DelegateCommand(() =>
+                {
+                    session.Disconnected.Handler -= onSessionDisconnected;
+                    CancleFileCopy();
+                });
             }
         }
 
@@ -95,7 +101,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             this.logger = logger;
             this.progressType = progressType;
 
-            this.session.Disconnected.Handler += (s) => {
+            onSessionDisconnected = (s) => {
                 // Disconnect does not mark completed, so the close handler still calls cancel on
                 // the session.
                 if (!completed)
@@ -105,6 +111,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                     window?.Close();
                 }
             };
+            this.session.Disconnected.Handler += onSessionDisconnected;
         }
     }
 }

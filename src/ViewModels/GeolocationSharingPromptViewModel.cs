@@ -28,6 +28,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         public static bool HasShowed { get; private set; }
 
         private readonly IHorizonSession session;
+        private readonly System.Action<string> onSessionDisconnected;
         private bool needApplySetting = true;
 
         private IPreference preference;
@@ -39,12 +40,13 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             HasShowed = true;
 
-            session.Disconnected.Handler += (s) => {
+            onSessionDisconnected = (s) => {
                 // Do not apply geolocation foward setting due to the connection is lost, so close this dialog directly.
                 needApplySetting = false;
                 var window = GeoSharingPromptWindow.GetAssociatedObject<Window>();
                 window?.Close();
             };
+            session.Disconnected.Handler += onSessionDisconnected;
         }
 
         private AttachableBehavior<Window> geoSharingPromptWindow;
@@ -78,6 +80,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         public DelegateCommand CloseWindowCommand {
             get {
                 return closeWindowCommand ??= new DelegateCommand(() => {
+                    // The closed window no longer needs the session's disconnect.
+                    session.Disconnected.Handler -= onSessionDisconnected;
                     // Applies the saved preference even when the window is closed without a
                     // choice.
                     if (needApplySetting) {

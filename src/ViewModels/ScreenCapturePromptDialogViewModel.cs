@@ -18,8 +18,10 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
         private DelegateCommand? allowScreenCaptureCommand;
         private DelegateCommand? cancelSreenCaptureCommand;
+        private DelegateCommand? closeWindowCommand;
 
         private IHorizonSession? hzSession;
+        private readonly System.Action<string> onSessionDisconnected;
 
         public bool RetResult { get; private set; }
 
@@ -39,6 +41,14 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             this.PromptWindow.GetAssociatedObject<Window>()?.Close();
         });
 
+        /// <summary>
+        /// Runs when the window closes; the closed prompt no longer needs the session's disconnect.
+        /// </summary>
+        public DelegateCommand CloseWindowCommand => closeWindowCommand ??= new DelegateCommand(() =>
+        {
+            hzSession.Disconnected.Handler -= onSessionDisconnected;
+        });
+
         private void applyScreenCaptureCommand()
         {
             RetResult = true;
@@ -54,10 +64,11 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             this.hzSession = hzSession;
             // Closes the prompt if the session drops while it is open, so no answer is given for a
             // dead session.
-            hzSession.Disconnected.Handler += s =>
+            onSessionDisconnected = s =>
             {
                 this.PromptWindow.GetAssociatedObject<Window>()?.Close();
             };
+            hzSession.Disconnected.Handler += onSessionDisconnected;
         }
     }
 }

@@ -17,9 +17,12 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         private readonly bool requireReconnect;
         private IStringLocalizer localizer;
         private IPreference preference;
+        private readonly IHorizonSession hzSession;
+        private readonly System.Action<string> onSessionDisconnected;
 
         private DelegateCommand? allowWebrtcSharingCommand;
         private DelegateCommand? denyWebrtcSharingCommand;
+        private DelegateCommand? closeWindowCommand;
 
         private AttachableBehavior<Window>? webrtcSharingConsentDialog;
         private WebrtcSharingResponse response;
@@ -55,6 +58,14 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             ConfirmGeoSharing(false);
         });
 
+        /// <summary>
+        /// Runs when the dialog closes; the closed dialog no longer needs the session's disconnect.
+        /// </summary>
+        public DelegateCommand CloseWindowCommand => closeWindowCommand ??= new DelegateCommand(() =>
+        {
+            hzSession.Disconnected.Handler -= onSessionDisconnected;
+        });
+
         private void ConfirmGeoSharing(bool allowed) {
             // Suppression is only ever set here, never cleared, so unticking it leaves an earlier
             // suppression in place.
@@ -75,11 +86,13 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             this.requireReconnect = requireReconnect;
             this.localizer = localizer;
             this.response = response;
+            this.hzSession = hzSession;
             // Closes the dialog if the session disconnects before the user answers.
-            hzSession.Disconnected.Handler += s =>
+            onSessionDisconnected = s =>
             {
                 this.WebrtcSharingConsentDialog.GetAssociatedObject<Window>()?.Close();
             };
+            hzSession.Disconnected.Handler += onSessionDisconnected;
         }
     }
 }

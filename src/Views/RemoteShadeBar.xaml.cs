@@ -119,9 +119,9 @@ namespace EvteTo.Horizon.Client.Remote.Views
         }
 
         /// <summary>
-        /// Forcing sets the distance to 0, so this command always docks.
+        /// Forcing sets the distance to 0, so this command always docks and shows the docked state.
         /// </summary>
-        public DelegateCommand DockCommand => dockCommand ?? (dockCommand = new DelegateCommand(() => IsDocked = DockToTop(true)));
+        public DelegateCommand DockCommand => dockCommand ?? (dockCommand = new DelegateCommand(() => { IsDocked = DockToTop(true); UpdateVisualState(); }));
 
         /// <summary>
         /// IsAutoHide reads the new IsPinned, so pinning turns auto-hide off and unpinning turns it

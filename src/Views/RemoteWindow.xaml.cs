@@ -61,12 +61,15 @@ namespace EvteTo.Horizon.Client.Remote.Views
         }
 
         /// <summary>
-        /// Each call requests mitigation, so calling this twice without hiding in between leaves
-        /// the count one higher than a single hide releases.
+        /// Only the show that adds the adorner requests mitigation; a later show swaps its child,
+        /// so the one hide that removes it releases the one request.
         /// </summary>
         public void ShowAdorneredContent(UIElement content)
         {
-            RequestAirspaceMitigation();
+            if (adorner == null)
+            {
+                RequestAirspaceMitigation();
+            }
 
             ContentPresenter adornedElement = null;
 
