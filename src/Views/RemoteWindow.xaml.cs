@@ -66,11 +66,6 @@ namespace EvteTo.Horizon.Client.Remote.Views
         /// </summary>
         public void ShowAdorneredContent(UIElement content)
         {
-            if (adorner == null)
-            {
-                RequestAirspaceMitigation();
-            }
-
             ContentPresenter adornedElement = null;
 
             // The 'RemoteWindow' can use either 'ModernWindow.ContentTemplate' or implicit 'DataTemplates' to set the 'Content', e.g.
@@ -101,6 +96,7 @@ namespace EvteTo.Horizon.Client.Remote.Views
 
             if (adorner == null)
             {
+                RequestAirspaceMitigation();
                 // Reused on later calls by swapping its child instead of adding a second adorner.
                 adorner = new ContentAdorner(adornedElement, content);
                 adornerLayer.Add(adorner);
