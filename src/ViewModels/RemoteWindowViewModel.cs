@@ -264,7 +264,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             // Check if the focused window is a child window of the remote host.
             var hwnd = PInvoke.GetFocus();
-            return (bool)PInvoke.IsChild((HWND)RemoteHost.Handle, hwnd);
+            return PInvoke.IsChild((HWND)RemoteHost.Handle, hwnd);
         }
 
         private void InitializeRemoteWindow()
@@ -1098,27 +1098,27 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             {
                 subscriptionTokens.Add(eventAggregator
                     .GetEvent<DesktopLayoutChangedEvent>()
-                    .Subscribe((Action<DesktopLayoutChangedEventArgs>)this.OnDesktopLayoutChanged,
+                    .Subscribe(OnDesktopLayoutChanged,
                         ThreadOption.UIThread));
 
                 subscriptionTokens.Add(eventAggregator
                     .GetEvent<SessionSwitchedToEvent>()
-                    .Subscribe((Action<ISession>)OnSwitchingToSession,
+                    .Subscribe(OnSwitchingToSession,
                         ThreadOption.UIThread));
 
                 subscriptionTokens.Add(eventAggregator
                     .GetEvent<SessionMinimizeRequestedEvent>()
-                    .Subscribe((Action<ISession>)OnSessionMinimizeRequested,
+                    .Subscribe(OnSessionMinimizeRequested,
                         ThreadOption.UIThread));
 
                 subscriptionTokens.Add(eventAggregator
                     .GetEvent<RemoteResolutionChangedEvent>()
-                    .Subscribe((Action<RemoteResolutionChangedEventArgs>)this.OnRemoteResolutionChanged,
+                    .Subscribe(OnRemoteResolutionChanged,
                         ThreadOption.UIThread));
 
                 subscriptionTokens.Add(eventAggregator
                     .GetEvent<RemoteDpiScalingChangedEvent>()
-                    .Subscribe((Action<RemoteDpiScalingChangedEventArgs>)this.OnRemoteDpiScalingChanged,
+                    .Subscribe(OnRemoteDpiScalingChanged,
                         ThreadOption.UIThread));
             }
         }
@@ -1474,7 +1474,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         /// A non-null policy value overrides the user preference. The icon is never shown on
         /// Windows Server 2012 R2.
         /// </summary>
-        public bool BluetoothVisibility => !OSVersionHelper.IsWindowsServer2012R2 && (groupPolicies.ShowBluetoothIcon == null ? preference.ShowBluetoothIcon : (bool)groupPolicies.ShowBluetoothIcon);
+        public bool BluetoothVisibility => !OSVersionHelper.IsWindowsServer2012R2 && (groupPolicies.ShowBluetoothIcon ?? preference.ShowBluetoothIcon);
 
         public DelegateCommand BluetoothCommand => bluetoothCommand ?? (bluetoothCommand = new DelegateCommand(() =>
         {

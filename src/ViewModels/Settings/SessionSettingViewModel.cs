@@ -186,7 +186,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels.Settings
                 if (session.UsbSessionState == UsbSessionState.Ready &&
                     !this.usbDevices.Any())
                 {
-                    return (string)localizer["UsbSessionState.NoDevices"];
+                    return localizer["UsbSessionState.NoDevices"];
                 }
                 return session.UsbSessionState.GetDescription(localizer);
             }
@@ -199,7 +199,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels.Settings
                 if (session.StorageDriveSessionState == StorageDriveSessionState.Ready &&
                     !storageDrives.Any())
                 {
-                    return (string)localizer["StorageDriveSessionState.NotAvailable"];
+                    return localizer["StorageDriveSessionState.NotAvailable"];
                 }
                 return session.StorageDriveSessionState.GetDescription(localizer);
             }

@@ -49,18 +49,18 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels.Settings
                 var autoConnectDesc = "";
                 if (AutoConnectUsbOnStartup && AutoConnectUsbOnInsert)
                 {
-                    autoConnectDesc = (string)localizer["UsbDevice.AutoConnect.WhenStartupAndInserted"];
+                    autoConnectDesc = localizer["UsbDevice.AutoConnect.WhenStartupAndInserted"];
                 }
                 else if (AutoConnectUsbOnStartup)
                 {
-                    autoConnectDesc = (string)localizer["UsbDevice.AutoConnect.WhenStartup"];
+                    autoConnectDesc = localizer["UsbDevice.AutoConnect.WhenStartup"];
                 }
                 else if (AutoConnectUsbOnInsert)
                 {
-                    autoConnectDesc = (string)localizer["UsbDevice.AutoConnect.WhenInserted"];
+                    autoConnectDesc = localizer["UsbDevice.AutoConnect.WhenInserted"];
                 }
                 // When neither option is set, the format string gets an empty text.
-                return (string)localizer["UsbDevice.AutoConnect", autoConnectDesc];
+                return localizer["UsbDevice.AutoConnect", autoConnectDesc];
             }
         }
 
