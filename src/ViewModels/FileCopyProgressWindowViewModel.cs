@@ -40,7 +40,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                     SetProperty(ref progress, value);
 
                     // Only exactly 100 closes the window; values that skip past it never complete.
-                    if (progress == 100)
+                    if (progress == ProgressRange.RangeMax)
                     {
                         logger.For().Debug("File copy is completed.");
                         completed = true;

@@ -1766,7 +1766,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             // A progress window is opened only for values from 0 to 99. A value of 100 or a
             // negative value never opens one. Closing the window clears the field, so the next
             // transfer opens a new one.
-            if (progressView == null && progress >= 0 && progress < 100)
+            if (progressView == null && progress >= ProgressRange.RangeMin && progress < ProgressRange.RangeMax)
             {
                 progressViewModel = new FileCopyProgressWindowViewModel(hzSession, logger, type);
                 progressView = new FileCopyProgressWindow
@@ -1785,7 +1785,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             // A hidden progress window is shown again only for values from 1 to 99, after its
             // owner is activated.
-            if (progressView?.IsVisible == false && progress < 100 && progress > 0)
+            if (progressView?.IsVisible == false && progress < ProgressRange.RangeMax && progress > ProgressRange.RangeMin)
             {
                 logger.For().Trace("Activate progress window due to it is hidden.");
                 progressView.Owner?.Activate();
