@@ -1453,7 +1453,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                         DataContext = screenCapturePromptDialogViewModel
                     };
 
-                    InitializeRxPromptWindow(screenCapturePromptDialogView);
+                    InitializePromptWindow(screenCapturePromptDialogView);
                     screenCapturePromptDialogView.Closed += (s, e) =>
                     {
                         // The button stays disabled after the prompt closes only when the prompt's
@@ -1752,7 +1752,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 {
                     DataContext = new GeolocationSharingPromptViewModel(preference, hzSession)
                 };
-                InitializeRxPromptWindow(geolocationSharingPromptView);
+                InitializePromptWindow(geolocationSharingPromptView);
                 geolocationSharingPromptView.Show();
             }
             else if (preference.GeoSharingAllowed == true)
@@ -1773,7 +1773,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 {
                     DataContext = progressViewModel
                 };
-                InitializeRxPromptWindow(progressView);
+                InitializePromptWindow(progressView);
 
                 progressView.Closed += (s, e) =>
                 {
@@ -1809,7 +1809,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             {
                 DataContext = fileCopyErrorModel
             };
-            InitializeRxPromptWindow(errorView);
+            InitializePromptWindow(errorView);
             errorView.Show();
         }
 
@@ -1832,7 +1832,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
                         driveSharingPromptDialogViewModel = new DriveSharingPromptDialogViewModel(preference, hzSession);
                         driveSharingPromptDialogView = new DriveSharingPromptDialogView { DataContext = driveSharingPromptDialogViewModel };
-                        InitializeRxPromptWindow(driveSharingPromptDialogView);
+                        InitializePromptWindow(driveSharingPromptDialogView);
                         driveSharingPromptDialogView.Show();
                     }
                 }
@@ -1886,7 +1886,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             var model = new WebrtcSharingConsentDialogViewModel(preference, localizer, request.requireReconnect, response, hzSession);
             var view = new WebrtcSharingConsentDialog { DataContext = model };
-            InitializeRxPromptWindow(view);
+            InitializePromptWindow(view);
             view.Show();
         }
 
@@ -1991,7 +1991,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         /// brought to the top on activation. While the owner is still loaded, it is activated again
         /// when the prompt closes.
         /// </summary>
-        private void InitializeRxPromptWindow(Window window)
+        private void InitializePromptWindow(Window window)
         {
             GetPromptDialogProperties(out Window owner, out WindowStartupLocation startLocation);
 

@@ -30,7 +30,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
         public DelegateCommand AllowScreenCaptureCommand => allowScreenCaptureCommand ??= new DelegateCommand(() =>
         {
-            this.applyScreenCaptureCommand();
+            this.ApplyScreenCapture();
         });
 
         public DelegateCommand CancelSreenCaptureCommand => cancelSreenCaptureCommand ??= new DelegateCommand(() =>
@@ -49,7 +49,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             hzSession.Disconnected.Handler -= onSessionDisconnected;
         });
 
-        private void applyScreenCaptureCommand()
+        private void ApplyScreenCapture()
         {
             RetResult = true;
             this.PromptWindow.GetAssociatedObject<Window>()?.Close();

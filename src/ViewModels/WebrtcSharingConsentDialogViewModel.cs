@@ -50,12 +50,12 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
         public DelegateCommand AllowWebrtcSharingCommand => allowWebrtcSharingCommand ??= new DelegateCommand(() =>
         {
-            ConfirmGeoSharing(true);
+            ConfirmWebrtcSharing(true);
         });
 
         public DelegateCommand DenyWebrtcSharingCommand => denyWebrtcSharingCommand ??= new DelegateCommand(() =>
         {
-            ConfirmGeoSharing(false);
+            ConfirmWebrtcSharing(false);
         });
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             hzSession.Disconnected.Handler -= onSessionDisconnected;
         });
 
-        private void ConfirmGeoSharing(bool allowed) {
+        private void ConfirmWebrtcSharing(bool allowed) {
             // Suppression is only ever set here, never cleared, so unticking it leaves an earlier
             // suppression in place.
             if (suppressPrompt) {
