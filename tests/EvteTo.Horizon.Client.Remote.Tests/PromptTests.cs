@@ -9,7 +9,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
     {
         private readonly Rig rig = new Rig();
 
-        // J8: closing the progress window cancels the copy once; the error text follows the copy type.
+        // Closing the progress window cancels the copy once; the error text follows the copy type.
         [Theory]
         [InlineData(false, "CancelFileCopyPaste", "FileCopyError.Text")]
         [InlineData(true, "CancelFileDragDrop", "DragAndDropError.Text")]
@@ -25,7 +25,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.Equal(error, new FileCopyErrorWindowViewModel(rig.Localizer, type, rig.HzSession).Error);
         }
 
-        // J9: closing the drive prompt applies the shared folders from the preference.
+        // Closing the drive prompt applies the shared folders from the preference.
         [Fact]
         public void DrivePromptCloseAppliesTheSharedFolders()
         {
@@ -39,7 +39,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.Equal(new[] { "C:\\home", "D:\\work" }, rig.HzSession.LastFolderRedirectionSetting.Directories);
         }
 
-        // J10: closing the location prompt applies the stored choice.
+        // Closing the location prompt applies the stored choice.
         [Fact]
         public void LocationPromptCloseAppliesTheStoredChoice()
         {
@@ -53,7 +53,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.Equal(new[] { "SetGeolocationRedirectionEnabled(True)", "SetGeolocationRedirectionEnabled(False)" }, rig.HzSession.Calls);
         }
 
-        // J11: the answer that reaches the session carries the request's token with the permission.
+        // The answer that reaches the session carries the request's token with the permission.
         [Fact]
         public void MediaSharingResponseCarriesTheRequestToken()
         {

@@ -11,7 +11,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
     {
         private readonly Rig rig = new Rig();
 
-        // J6: toolbar actions and hot keys reach the session, the services and the client.
+        // Toolbar actions and hot keys reach the session, the services and the client.
         [Fact]
         public void ToolbarActionsReachTheSessionAndTheServices()
         {
@@ -57,7 +57,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.Equal(new[] { "RemoteResolutionChanged(800,600)", "RemoteDpiScalingChanged(144)" }, rig.HzSession.Calls);
         }
 
-        // J7: the capture button follows the session's readiness.
+        // The capture button follows the session's readiness.
         [Fact]
         public void ScreenCaptureButtonFollowsTheSession()
         {

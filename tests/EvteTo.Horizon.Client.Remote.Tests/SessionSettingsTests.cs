@@ -10,7 +10,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
     {
         private readonly Rig rig = new Rig();
 
-        // J16: un-ticking one device while the session-wide switch is on keeps every other device.
+        // Un-ticking one device while the session-wide switch is on keeps every other device.
         [Fact]
         public void UntickingOneDeviceTurnsTheSwitchOffAndKeepsTheOthers()
         {
@@ -115,7 +115,7 @@ namespace EvteTo.Horizon.Client.Remote.Tests
             Assert.True(row.IsConnected && row.IsEnabled);
         }
 
-        // J16: a row's state text follows the device's or drive's connection.
+        // A row's state text follows the device's or drive's connection.
         [Fact]
         public void RowStateTextFollowsTheConnection()
         {
